@@ -80,6 +80,7 @@ namespace Netromino
             // Placeholder text until the first frame. Each frame replaces it with the timer
             // interval in milliseconds.
             _scoreWidget.Text = "interval 1000";
+            _scene.Overlays.Add( _scoreWidget );
 
             SetCurrentTetromino( Tetromino.Random );
             SetBackground( new NeHeSwirlBackground() );
@@ -286,9 +287,10 @@ namespace Netromino
                 {
                     if( _currentTetromino.Blocks[ y, x ] != null )
                     {
-                        // Row 29 is the bottom of the 30-row area. A block there, or a non-space
-                        // cell directly below any block, stops the whole piece.
-                        if( _currentTetromino.Position.Y + y == 29 )
+                        // Row 29 is the bottom of the 30-row area. A block there or below it (a
+                        // piece turned on the floor), or a non-space cell directly below any block,
+                        // stops the whole piece.
+                        if( _currentTetromino.Position.Y + y >= 29 )
                             allowed = false;
                         else if( _playArea.Blocks[ x + _currentTetromino.Position.X, _currentTetromino.Position.Y + y + 1 ] != null )
                             if( _playArea.Blocks[ x + _currentTetromino.Position.X, _currentTetromino.Position.Y + y + 1 ].TetrominoChar != ' ' )
