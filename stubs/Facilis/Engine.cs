@@ -100,11 +100,9 @@ namespace Facilis.Graphics.Engine.UI
         public Widget( Vector2 position, Vector2 size )
         {
             Position = position;
-            Size = size;
         }
 
         public Vector2 Position;
-        public Vector2 Size;
     }
 
     public class LabelWidget : Widget
