@@ -1,5 +1,3 @@
-using System;
-
 using Facilis.Graphics;
 
 namespace Netromino
